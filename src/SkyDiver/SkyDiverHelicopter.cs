@@ -234,23 +234,22 @@ namespace SkyDiver
 
         IEnumerator AutomaticDoorSystem()
         {
+            // Progress grows once per frame, so all doors swing in step.
+            tempDoorSpeed += Time.deltaTime * doorOpenCloseSpeed;
+
             for (int i = 0; i < doors.Count; i++)
             {
                 if (doors[i].doorTransform)
                 {
-                    // Progress grows once per door per frame, so with several doors it advances
-                    // several times per frame. It uses the flight speed, not doorOpenCloseSpeed.
-                    tempDoorSpeed += Time.deltaTime * speed;
-
                     if (isOpen)
                     {
-                        // Lerp fraction is tempDoorSpeed/20, so with speed 6 at 60 fps and one
-                        // door the swing takes about 200 frames. Lerp clamps past 1.
+                        // Lerp fraction is tempDoorSpeed/20, so the swing takes 20 /
+                        // doorOpenCloseSpeed seconds. Lerp clamps past 1.
                         doors[i].doorTransform.localEulerAngles = Vector3.Lerp(doors[i].closeAngle, doors[i].openAngle, tempDoorSpeed / 20);
 
-                        // Euler readback normalizes angles to 0–360, so a negative target angle
-                        // never compares equal and isDone stays false.
-                        if (doors[i].doorTransform.localEulerAngles.Equals(doors[i].openAngle))
+                        // Euler readback normalizes angles to 0–360, so the end angle is read
+                        // back the same way before they are compared.
+                        if (doors[i].doorTransform.localEulerAngles.Equals(Quaternion.Euler(doors[i].openAngle).eulerAngles))
                         {
                             isDone = true;
                         }
@@ -260,7 +259,7 @@ namespace SkyDiver
                     else
                     {
                         doors[i].doorTransform.localEulerAngles = Vector3.Lerp(doors[i].openAngle, doors[i].closeAngle, tempDoorSpeed / 20);
-                        if (doors[i].doorTransform.localEulerAngles.Equals(doors[i].closeAngle))
+                        if (doors[i].doorTransform.localEulerAngles.Equals(Quaternion.Euler(doors[i].closeAngle).eulerAngles))
                         {
                             isDone = true;
                         }

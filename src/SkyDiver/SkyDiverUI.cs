@@ -188,6 +188,7 @@ namespace SkyDiver
 
                 case SkyDiver.States.FreeFall:
                     {
+                        uiElements.parachuteButton.SetActive(true);
                         break;
                     }
 

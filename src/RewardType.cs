@@ -1,0 +1,8 @@
+/// <summary>
+/// What a rewarded video gives.
+/// </summary>
+public enum RewardType
+{
+    Health,
+    Armor
+}

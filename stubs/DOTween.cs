@@ -1,0 +1,2 @@
+// Stand-in for the DOTween tweening library: DialogBox imports its namespace and uses nothing of it.
+namespace DG.Tweening { }
