@@ -259,7 +259,7 @@ namespace UnityEngine
                 behaviour.started = true;
                 Call(behaviour, "Start");
             }
-            foreach (MonoBehaviour behaviour in running.Where(b => b && b.gameObject.activeInHierarchy))
+            foreach (MonoBehaviour behaviour in running.Where(b => b.gameObject.activeInHierarchy))
                 Call(behaviour, "Update");
             foreach (Routine routine in routines.ToList())
             {
